@@ -4,6 +4,7 @@ namespace ralvoNix
     using System;
     using System.Collections.Generic;
     using System.Data;
+    using System.Globalization;
 
     internal class DAL
     {
@@ -25,11 +26,9 @@ namespace ralvoNix
                 // Only the first row of padrao is read; an empty table throws and surfaces as a
                 // "Classe DAL" exception.
                 string str2 = dataTable.Rows[0]["versao"].ToString();
-                str2 = str2.Replace(".", "");
-                // Dots are stripped before comparing, so "4.0.14" becomes 4014 and passes; a
-                // version with a different number of digits per part compares unevenly, and a
-                // non-numeric value throws.
-                if (Convert.ToInt32(str2) < 4014)
+                // Compared as a version, so "4.0.14" and anything newer pass; a non-numeric value
+                // throws.
+                if (new Version(str2) < new Version(4, 0, 14))
                 {
                     return false;
                 }
@@ -66,9 +65,9 @@ namespace ralvoNix
                 string cmdText = "SELECT * FROM bloqueio_horario WHERE diasemana = @diasemana AND @hora BETWEEN horaInicio AND horafinal;";
                 MySqlCommand command = new MySqlCommand(cmdText, this.Conexao);
                 command.Parameters.AddWithValue("@diasemana", num);
-                // The time is sent as text in the local culture's long time format, so the BETWEEN
-                // comparison relies on that matching how horaInicio and horafinal compare.
-                command.Parameters.AddWithValue("@hora", dtHoraServidor.ToLongTimeString());
+                // The time is sent as 24-hour text, whatever the culture, to compare with the TIME
+                // columns horaInicio and horafinal.
+                command.Parameters.AddWithValue("@hora", dtHoraServidor.ToString("HH:mm:ss", CultureInfo.InvariantCulture));
                 MySqlDataReader reader = command.ExecuteReader();
                 if (reader.HasRows)
                 {
