@@ -83,6 +83,10 @@ namespace ralvoNix
             {
                 throw new Exception("Classe DAL: " + exception.Message);
             }
+            finally
+            {
+                this.Conexao.Close();
+            }
             return flag;
         }
 
@@ -148,6 +152,10 @@ namespace ralvoNix
             catch (Exception exception1)
             {
                 throw new Exception("Classe DAL: " + exception1.Message);
+            }
+            finally
+            {
+                this.Conexao.Close();
             }
         }
     }
