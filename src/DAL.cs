@@ -25,20 +25,20 @@ namespace ralvoNix
                 new MySqlDataAdapter(new MySqlCommand(cmdText, this.Conexao)).Fill(dataTable);
                 // Only the first row of padrao is read; an empty table throws and surfaces as a
                 // "Classe DAL" exception.
-                string str2 = dataTable.Rows[0]["versao"].ToString();
+                string strVersao = dataTable.Rows[0]["versao"].ToString();
                 // Compared as a version, so "4.0.14" and anything newer pass; a non-numeric value
                 // throws.
-                if (new Version(str2) < new Version(4, 0, 14))
+                if (new Version(strVersao) < new Version(4, 0, 14))
                 {
                     return false;
                 }
                 return true;
             }
-            catch (Exception exception1)
+            catch (Exception exception)
             {
                 // Wrapping keeps only the message, dropping the inner exception and its stack
                 // trace.
-                throw new Exception("Classe DAL: " + exception1.Message);
+                throw new Exception("Classe DAL: " + exception.Message);
             }
             finally
             {
@@ -52,19 +52,18 @@ namespace ralvoNix
         /// </summary>
         public bool FindDataBetween(DateTime dtHoraServidor)
         {
-            bool flag;
             string connectionString = "SERVER=" + DataBaseServer + ";DATABASE=sca;UID=" + DataBaseUser + ";PASSWORD=" + DataBasePassword + ";";
             try
             {
                 this.Conexao = new MySqlConnection(connectionString);
                 this.Conexao.Open();
-                int num = (int) dtHoraServidor.DayOfWeek;
+                int iDiaSemana = (int) dtHoraServidor.DayOfWeek;
                 // DayOfWeek counts Sunday as 0, so the stored diasemana is assumed to run 1
                 // (Sunday) to 7 (Saturday).
-                num++;
+                iDiaSemana++;
                 string cmdText = "SELECT * FROM bloqueio_horario WHERE diasemana = @diasemana AND @hora BETWEEN horaInicio AND horafinal;";
                 MySqlCommand command = new MySqlCommand(cmdText, this.Conexao);
-                command.Parameters.AddWithValue("@diasemana", num);
+                command.Parameters.AddWithValue("@diasemana", iDiaSemana);
                 // The time is sent as 24-hour text, whatever the culture, to compare with the TIME
                 // columns horaInicio and horafinal.
                 command.Parameters.AddWithValue("@hora", dtHoraServidor.ToString("HH:mm:ss", CultureInfo.InvariantCulture));
@@ -77,7 +76,7 @@ namespace ralvoNix
                 }
                 this.Conexao.Close();
                 reader.Close();
-                flag = true;
+                return true;
             }
             catch (Exception exception)
             {
@@ -87,7 +86,6 @@ namespace ralvoNix
             {
                 this.Conexao.Close();
             }
-            return flag;
         }
 
         /// <summary>
@@ -106,9 +104,9 @@ namespace ralvoNix
                 new MySqlDataAdapter(new MySqlCommand(cmdText, this.Conexao)).Fill(dataTable);
                 return dataTable.Rows[0]["hora"].ToString();
             }
-            catch (Exception exception1)
+            catch (Exception exception)
             {
-                throw new Exception("Classe DAL: " + exception1.Message);
+                throw new Exception("Classe DAL: " + exception.Message);
             }
             finally
             {
@@ -136,22 +134,22 @@ namespace ralvoNix
                     }
                     this.Conexao.Close();
                     reader.Close();
-                    string[] strArray = new string[list.Count];
-                    int num = 0;
-                    foreach (string str2 in list)
+                    string[] strTitulos = new string[list.Count];
+                    int iIndice = 0;
+                    foreach (string strTitulo in list)
                     {
-                        strArray[num] = str2;
-                        num++;
+                        strTitulos[iIndice] = strTitulo;
+                        iIndice++;
                     }
-                    return strArray;
+                    return strTitulos;
                 }
                 this.Conexao.Close();
                 reader.Close();
                 return null;
             }
-            catch (Exception exception1)
+            catch (Exception exception)
             {
-                throw new Exception("Classe DAL: " + exception1.Message);
+                throw new Exception("Classe DAL: " + exception.Message);
             }
             finally
             {
