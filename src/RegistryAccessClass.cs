@@ -1,9 +1,7 @@
 namespace ralvoNix
 {
-    using Microsoft.Win32;
     using System;
     using System.IO;
-    using System.Runtime.CompilerServices;
 
     /// <summary>
     /// Despite the name, settings live in a single pipe-separated text file under the user's
@@ -11,7 +9,7 @@ namespace ralvoNix
     /// </summary>
     public static class RegistryAccessClass
     {
-        private static string workfile = (Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\CGD\FechaJanelas\conf.scwcfg");
+        private static string workfile = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\CGD\FechaJanelas\conf.scwcfg";
 
         /// <summary>
         /// Throws if the file is missing or position is past the last field; callers should check
@@ -19,14 +17,12 @@ namespace ralvoNix
         /// </summary>
         public static string readFile(int position)
         {
-            string[] strArray;
+            string[] strCampos;
             using (StreamReader reader = new StreamReader(workfile))
             {
-                string str = reader.ReadToEnd();
-                char[] separator = new char[] { '|' };
-                strArray = str.Split(separator);
+                strCampos = reader.ReadToEnd().Split('|');
             }
-            return strArray[position];
+            return strCampos[position];
         }
 
         public static bool checkIfConfigFileExists()
